@@ -1,0 +1,6 @@
+namespace Utilities.My
+{
+	partial class MyApplication
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DeliciousAPI
+{
+    public class SecurityException : Exception
+    {
+        public SecurityException() : base() { }
+
+        public SecurityException(string message) : base(message) { }
+    }
+}
