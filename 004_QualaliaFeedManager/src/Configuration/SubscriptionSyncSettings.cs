@@ -37,7 +37,7 @@ namespace Qualalia.FeedManager.Configuration
       set { base[_autoSync] = value; }
     }
 
-    [ConfigurationProperty("syncRefresh", IsRequired = false)]
+    [ConfigurationProperty("syncRefresh", IsRequired = false, DefaultValue = 1440)]
     public int SyncRefresh
     {
       get { return (int)base[_syncRefresh]; }

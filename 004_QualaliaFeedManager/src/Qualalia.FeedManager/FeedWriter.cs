@@ -13,7 +13,7 @@ namespace Qualalia.FeedManager
     {
         private HtmlParser parser;
         private bool parseHtml;
-        private string rssFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\rss.xml";
+        private string rssFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "rss.xml");
 
         /// <summary>
         /// Creates a new instance of <see cref="FeedWriter"/>.

@@ -759,8 +759,16 @@ namespace Qualalia.FeedManager
       {
         var currentSection = (SubscriptionsSection) config.GetSection(subscriptionSectionName);
 
-        config.Sections.Remove(subscriptionSectionName);
-        config.Sections.Add(subscriptionSectionName, suscriptionSection);
+        //Mono keeps a removed section's declaration, so a declared section is refilled in place
+        if (currentSection == null)
+          config.Sections.Add(subscriptionSectionName, suscriptionSection);
+        else
+        {
+          while (currentSection.Subscriptions.Count > 0)
+            currentSection.Subscriptions.Remove(currentSection.Subscriptions[0]);
+          foreach (SubscriptionSettings subscription in suscriptionSection.Subscriptions)
+            currentSection.Subscriptions.Add(subscription);
+        }
       }
     }
 
@@ -787,6 +795,7 @@ namespace Qualalia.FeedManager
     {
       ConfigurationManager.RefreshSection(subscriptionSectionName);
       SaveConfigFile(ConfigurationSaveMode.Full);
+      config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
       string xml = SubscriptionSection.SectionInformation.GetRawXml();
 
@@ -827,7 +836,13 @@ namespace Qualalia.FeedManager
 
           try
           {
-            SubscriptionSection.SectionInformation.SetRawXml(xmlBuilder.ToString());
+            //Mono's SetRawXml leaves the stored section as it was: read the section from a file of its own and refill the stored one
+            string importPath = Path.GetTempFileName();
+            File.WriteAllText(importPath, "<configuration><configSections><section name=\"" + subscriptionSectionName + "\" type=\"" + typeof(SubscriptionsSection).AssemblyQualifiedName + "\" /></configSections>" + xmlBuilder + "</configuration>");
+            var importMap = new ExeConfigurationFileMap();
+            importMap.ExeConfigFilename = importPath;
+            UpdateSubscriptionSection((SubscriptionsSection) ConfigurationManager.OpenMappedExeConfiguration(importMap, ConfigurationUserLevel.None).GetSection(subscriptionSectionName));
+            File.Delete(importPath);
             ConfigurationManager.RefreshSection(subscriptionSectionName);
             SaveConfigFile(ConfigurationSaveMode.Full);
           }
