@@ -157,7 +157,13 @@ namespace Qualalia.FeedManager
 
     public static void EmailFeed(string subject, string bodyText, string url)
     {
-      Process.Start("mailto:?subject=" + Uri.EscapeDataString(subject ?? string.Empty) + "&body=" + Uri.EscapeDataString(bodyText ?? string.Empty) + "%0a%0d" + Uri.EscapeDataString(url ?? string.Empty));
+      string mailto = "mailto:?subject=" + Uri.EscapeDataString(subject ?? string.Empty) + "&body=" + Uri.EscapeDataString(bodyText ?? string.Empty) + "%0a%0d" + Uri.EscapeDataString(url ?? string.Empty);
+
+      //Mono's shell execute does not hand a URL on to the desktop's handler, so xdg-open is called by name there
+      if (Environment.OSVersion.Platform == PlatformID.Unix)
+        Process.Start("xdg-open", "\"" + mailto + "\"");
+      else
+        Process.Start(mailto);
     }
 
     protected virtual void OnNewAlertsReceivedEvent(AlertEventArgs e)
