@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using Qualalia.FeedManager.Configuration;
 
 namespace Cynerel.Tests
 {
@@ -93,11 +92,10 @@ namespace Cynerel.Tests
             return atom.Append("</feed>").ToString();
         }
 
-        /// <summary>Gives the test host's config file just the SubscriptionsSection declaration that Cynerel.exe.config has.</summary>
+        /// <summary>Puts the tests' App.config (copied as Tests.config) back over the test host's config file.</summary>
         public static void ResetConfig()
         {
-            File.WriteAllText(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath,
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><configSections><section name=\"SubscriptionsSection\" type=\"" + typeof(SubscriptionsSection).AssemblyQualifiedName + "\" /></configSections></configuration>");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.config"), ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath, true);
         }
     }
 }
