@@ -57,6 +57,7 @@ namespace Cynerel.Tests
             {
                 byte[] body = Encoding.UTF8.GetBytes(feed);
                 context.Response.ContentType = "text/xml";
+                context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
             }
             context.Response.Close();

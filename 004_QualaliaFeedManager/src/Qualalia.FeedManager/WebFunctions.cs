@@ -15,7 +15,7 @@ namespace Qualalia.FeedManager
         /// <param name="url">Location to open.</param>
         /// <param name="username">User name sent to the server; none is sent when empty.</param>
         /// <param name="password">Password sent with the user name.</param>
-        /// <returns>Stream of the response.</returns>
+        /// <returns>Body of the response, read whole so that the connection is closed.</returns>
         public static Stream GetResponseStream(string url, string username, string password)
         {
             WebRequest request = WebRequest.Create(url);
@@ -23,7 +23,11 @@ namespace Qualalia.FeedManager
             if (!String.IsNullOrEmpty(username))
                 request.Credentials = new NetworkCredential(username, password);
 
-            return request.GetResponse().GetResponseStream();
+            MemoryStream body = new MemoryStream();
+            using (WebResponse response = request.GetResponse())
+                response.GetResponseStream().CopyTo(body);
+            body.Position = 0;
+            return body;
         }
     }
 }
