@@ -53,9 +53,9 @@ namespace Utilities
 		public int AddItem(string strItemName, string strProductID, int strQuantity, double Amount, double Shipping)
 		{
             Int32 functionReturnValue = 0;
-            string strAmount = Strings.Format(Amount, "(0:c)");
+            string strAmount = Strings.Format(Amount, "0.00");
 
-            string strShipping = Strings.Format(Shipping, "(0:c)");
+            string strShipping = Strings.Format(Shipping, "0.00");
 
             oPayPalForm.Append("<input type='hidden' name='quantity_" + nItemCount + "' value='" + strQuantity + "'>");
             oPayPalForm.Append("<input type='hidden' name='item_name_" + nItemCount + "' value='" + strItemName + "'>");
