@@ -151,6 +151,36 @@ namespace Cynerel.Tests
         }
 
         [Fact]
+        public void AddingWorksWithoutHandlersOnAConfigWithoutTheSection()
+        {
+            string url = server.Serve("news.rss", FeedServer.Rss("News", "One"));
+            File.WriteAllText(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath, "<configuration />");
+            FeedUtility unjoined = new FeedUtility();
+
+            unjoined.AddSubscription(url, "");
+            unjoined.SaveConfigFile(ConfigurationSaveMode.Modified);
+            unjoined.Dispose();
+
+            Assert.Equal(new[] { "One" }, Titles(new FeedUtility().Subscriptions[url].Feeds));
+        }
+
+        [Fact]
+        public void IndexSettersReplaceTheElement()
+        {
+            // Mono's indexed BaseAdd refuses index 0 ("above the inherited elements"), so index 1 here
+            SubscriptionSettingsCollection subscriptions = new SubscriptionSettingsCollection { new SubscriptionSettings { Url = "http://127.0.0.1/a" }, new SubscriptionSettings { Url = "http://127.0.0.1/b" } };
+            subscriptions[1] = new SubscriptionSettings { Url = "http://127.0.0.1/c" };
+            FeedSettingsCollection feeds = new FeedSettingsCollection { new FeedSettings("http://127.0.0.1/a", "A", ""), new FeedSettings("http://127.0.0.1/b", "B", "") };
+            feeds[1] = new FeedSettings("http://127.0.0.1/c", "C", "");
+            AlertKeywordCollection keywords = new AlertKeywordCollection { new AlertKeyword("a"), new AlertKeyword("b") };
+            keywords[1] = new AlertKeyword("c");
+
+            Assert.Equal(new[] { "http://127.0.0.1/a", "http://127.0.0.1/c" }, Urls(subscriptions));
+            Assert.Equal(new[] { "A", "C" }, Titles(feeds));
+            Assert.Equal(new[] { "a", "c" }, keywords.Cast<AlertKeyword>().Select(k => k.Keyword));
+        }
+
+        [Fact]
         public void RemovedSubscriptionIsNoLongerStored()
         {
             string newsUrl = server.Serve("news.rss", FeedServer.Rss("News", "One"));
@@ -219,6 +249,13 @@ namespace Cynerel.Tests
             Assert.Equal("jane@mail.example", plain.SelectSingleNode("//item/author").InnerText);
             Assert.Equal("About <b>News</b>", html.SelectSingleNode("/rss/channel/description").InnerText);
             Assert.Equal("<p>One body</p>", html.SelectSingleNode("//item/description").InnerText);
+
+            string linklessUrl = server.Serve("linkless.atom", FeedServer.Atom("Blog", "Entry").Replace("<link href=\"http://127.0.0.1/Entry\"/>", ""));
+            feedUtility.AddSubscription(linklessUrl, "");
+            XmlDocument linkless = new XmlDocument();
+            using (Stream stream = new FeedWriter(true).CreateRssFeed(feedUtility.Subscriptions[linklessUrl]))
+                linkless.Load(stream);
+            Assert.Equal("Entry summary", linkless.SelectSingleNode("//item/description").InnerText);
         }
     }
 }

@@ -56,8 +56,8 @@ namespace Qualalia.FeedManager
     {
       try
       {
-        Stream stream = WebFunctions.GetResponseStream(url, username, password);
-        return Transform(stream);
+        using (Stream stream = WebFunctions.GetResponseStream(url, username, password))
+          return Transform(stream);
       }
       catch (XmlException xmlE)
       {

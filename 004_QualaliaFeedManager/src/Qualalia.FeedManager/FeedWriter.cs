@@ -80,8 +80,8 @@ namespace Qualalia.FeedManager
                     item.Title = parser.RemoveHtml(feed.Title);
                 else
                     item.Title = feed.Title;
-                if (feed.Url == null)
-                    item.Link = new Uri(String.Empty);
+                if (String.IsNullOrEmpty(feed.Url))
+                    item.Link = null;
                 else
                     item.Link = new Uri(feed.Url);
 

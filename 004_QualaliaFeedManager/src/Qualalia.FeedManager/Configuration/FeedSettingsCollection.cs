@@ -79,7 +79,7 @@ namespace Qualalia.FeedManager.Configuration
             if (index == -1)
                 BaseAdd(element, false);
             else
-                BaseAdd(index, element);
+                base.BaseAdd(index, element);
         }
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace Qualalia.FeedManager
 
     protected virtual void OnNewAlertsReceivedEvent(AlertEventArgs e)
     {
-      NewAlertsReveivedEvent(this, e);
+      NewAlertsReveivedEvent?.Invoke(this, e);
     }
 
     protected virtual void OnNewFeedsReceivedEvent(FeedsReceivedEventArgs e)
@@ -195,30 +195,30 @@ namespace Qualalia.FeedManager
           if (alertFeeds.Count > 0)
           {
             var alertEventArgs = new AlertEventArgs(e.Subscription, alertFeeds);
-            NewAlertsReveivedEvent(this, alertEventArgs);
+            NewAlertsReveivedEvent?.Invoke(this, alertEventArgs);
           }
         }
         else
         {
-          NewAlertsReveivedEvent(this, new AlertEventArgs(e.Subscription, e.NewFeeds));
+          NewAlertsReveivedEvent?.Invoke(this, new AlertEventArgs(e.Subscription, e.NewFeeds));
         }
       }
-      NewFeedsReceivedEvent(this, e);
+      NewFeedsReceivedEvent?.Invoke(this, e);
     }
 
     protected virtual void OnSynchronizationCompleteEvent(SubscriptionSettingsCollection subscriptions)
     {
-      SynchronizationCompleteEvent(this, new SubscriptionSynchronizationCompleteEventArgs(subscriptions));
+      SynchronizationCompleteEvent?.Invoke(this, new SubscriptionSynchronizationCompleteEventArgs(subscriptions));
     }
 
     protected virtual void OnSynchronizationProgressChangedEvent(int percentComplete)
     {
-      SynchronizationProgressChangedEvent(this, percentComplete);
+      SynchronizationProgressChangedEvent?.Invoke(this, percentComplete);
     }
 
     internal virtual void OnSubscriptionAddedEvent(SubscriptionAddedEventArgs e)
     {
-      SubscriptionAddedEvent(this, e);
+      SubscriptionAddedEvent?.Invoke(this, e);
     }
 
     #region Public Methods
@@ -232,7 +232,7 @@ namespace Qualalia.FeedManager
         if ((psection == null) || (psection.GetType() != typeof(SubscriptionsSection)))
         {
           InitFeedSection();
-          return null;
+          return SubscriptionSection.Subscriptions;
         }
         else
         {
@@ -698,6 +698,10 @@ namespace Qualalia.FeedManager
       {
         throw xmlEx;
       }
+      finally
+      {
+        responseStream.Close();
+      }
     }
 
     public void RemoveSubscription(SubscriptionSettings subscription)
@@ -839,6 +843,7 @@ namespace Qualalia.FeedManager
           {
             xmlBuilder.Append(xmlInputStream.ReadLine());
           }
+          xmlInputStream.Close();
 
           try
           {
@@ -847,8 +852,14 @@ namespace Qualalia.FeedManager
             File.WriteAllText(importPath, "<configuration><configSections><section name=\"" + subscriptionSectionName + "\" type=\"" + typeof(SubscriptionsSection).AssemblyQualifiedName + "\" /></configSections>" + xmlBuilder + "</configuration>");
             var importMap = new ExeConfigurationFileMap();
             importMap.ExeConfigFilename = importPath;
-            UpdateSubscriptionSection((SubscriptionsSection) ConfigurationManager.OpenMappedExeConfiguration(importMap, ConfigurationUserLevel.None).GetSection(subscriptionSectionName));
-            File.Delete(importPath);
+            try
+            {
+              UpdateSubscriptionSection((SubscriptionsSection) ConfigurationManager.OpenMappedExeConfiguration(importMap, ConfigurationUserLevel.None).GetSection(subscriptionSectionName));
+            }
+            finally
+            {
+              File.Delete(importPath);
+            }
             ConfigurationManager.RefreshSection(subscriptionSectionName);
             SaveConfigFile(ConfigurationSaveMode.Full);
           }
@@ -947,6 +958,7 @@ namespace Qualalia.FeedManager
 
     public void Dispose()
     {
+      syncTimer.Dispose();
       synchronizationWorker.Dispose();
     }
   }
