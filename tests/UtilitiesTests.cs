@@ -42,6 +42,7 @@ namespace Cynerel.Tests
 
             Assert.NotEqual("s3cret pass", encrypted);
             Assert.Equal("s3cret pass", StringCrypto.DecryptString(encrypted));
+            Assert.Equal("Grüße, Łódź ☃", StringCrypto.DecryptString(StringCrypto.EncryptString("Grüße, Łódź ☃")));
             Assert.Equal("", StringCrypto.EncryptString(""));
             Assert.Equal("", StringCrypto.DecryptString(""));
         }
@@ -56,6 +57,7 @@ namespace Cynerel.Tests
             Assert.Equal("a <x>b</x> c", parser.RemoveHtml("a <x>b</x> c"));
             Assert.Equal("1 < 2", parser.RemoveHtml("1 < 2"));
             Assert.Equal("<b>kept</b> dropped", new HtmlParser(new string[] { "B" }).RemoveHtml("<b>kept</b> <i>dropped</i>"));
+            Assert.Equal("<a href=\"x\">kept</a> dropped", new HtmlParser(new string[] { "A" }).RemoveHtml("<a href=\"x\">kept</a> <b>dropped</b>"));
         }
 
         [Fact]

@@ -98,12 +98,5 @@ namespace Microsoft.VisualBasic
         {
             return Expression == null ? 0 : Expression.Length;
         }
-
-        public static char Chr(int CharCode)
-        {
-            if (CharCode < 0 || CharCode > Char.MaxValue)
-                throw new ArgumentException("Argument 'CharCode' must be within the range of 0 to 65535.", "CharCode");
-            return (char)CharCode;
-        }
     }
 }

@@ -104,12 +104,7 @@ namespace Utilities
                     byteCount = (int)ms.Length;
                     Buffer = new Byte[byteCount - 1 + 1];
                     ms.Read(Buffer, 0, byteCount);
-                    int i;
-                    int loopTo = checked(byteCount - 1);
-                    for (i = 0; i <= loopTo; i++)
-                    {
-                        returnValue += Convert.ToString(Strings.Chr(Buffer[i]));
-                    }
+                    returnValue = Encoding.UTF8.GetString(Buffer, 0, byteCount);
                     functionReturnValue = returnValue;
 
                 }

@@ -13,14 +13,14 @@ namespace Utilities
             System.Text.StringBuilder outString = new System.Text.StringBuilder();
             char c;
             char[] charArray;
-            short i;
+            int i;
 
             try
             {
                 charArray = aString.ToCharArray();
 
-                int loopTo = checked((short)(charArray.Length - 1));
-                for (i = 0; i <= loopTo; i = checked((short)(i + 1)))
+                int loopTo = charArray.Length - 1;
+                for (i = 0; i <= loopTo; i++)
                 {
                     c = charArray[i];
                     

@@ -25,7 +25,7 @@ public class HtmlParser
                     a = (short)c;
                     for (; a <= b; a = checked((short)unchecked(a + (short)1)))
                     {
-                        TAGLIST = TAGLIST.Replace(keepTags[a] + ";", "");
+                        TAGLIST = TAGLIST.Replace(";" + keepTags[a] + ";", ";");
                     }
                 }
 			}
