@@ -76,14 +76,20 @@ namespace Cynerel.Tests
             RequestService service = new RequestService("reader", "s3cret", false, TimeSpan.Zero);
             DateTime before = DateTime.UtcNow.AddSeconds(-1);
 
-            Assert.True(service.AddPost(NewPost("http://127.0.0.1/mono", "Mono", "dotnet runtime")));
+            Assert.True(service.AddPost(NewPost("http://127.0.0.1/mono?a=1&b=2", "Mono #1 & .NET", "dotnet runtime")));
             Assert.True(service.AddPost(NewPost("http://127.0.0.1/cynerel", "Cynerel", "")));
-            Assert.False(service.AddPost(NewPost("http://127.0.0.1/mono", "Mono again", "")));
+            Assert.False(service.AddPost(NewPost("http://127.0.0.1/mono?a=1&b=2", "Mono again", "")));
+            Post old = NewPost("http://127.0.0.1/old", "Old", "");
+            old.Time = "2001-01-01T00:00:00Z";
+            Assert.True(service.AddPost(old));
             PostCollection posts;
             Assert.True(service.GetAllPosts(DateTime.MinValue, out posts));
+            Assert.Equal(3, posts.Posts.Count);
+            Assert.True(service.GetAllPosts(before, out posts));
 
             Assert.Equal("reader", posts.User);
-            Assert.Equal(new[] { "Mono", "Cynerel" }, posts.Posts.Select(p => p.Description));
+            Assert.Equal(new[] { "Mono #1 & .NET", "Cynerel" }, posts.Posts.Select(p => p.Description));
+            Assert.Equal("http://127.0.0.1/mono?a=1&b=2", posts.Posts[0].Href);
             Assert.Equal("dotnet runtime", posts.Posts[0].Tag);
             Assert.Equal(32, posts.Posts[0].Hash.Length);
             Assert.InRange(service.GetLastUpdate().Timestamp.ToUniversalTime(), before, DateTime.UtcNow.AddSeconds(1));
@@ -132,7 +138,7 @@ namespace Cynerel.Tests
             {
                 RequestService service = new RequestService("reader", "s3cret", false, TimeSpan.Zero);
 
-                Assert.True(service.GetAllPosts(DateTime.MinValue, out posts));
+                Assert.False(service.GetAllPosts(DateTime.MinValue, out posts));
                 Assert.False(service.GetAllPosts(DateTime.MinValue, out posts));
                 Assert.Equal(DateTime.MinValue, service.GetLastUpdate().Timestamp);
                 Assert.False(service.AddPost(NewPost("http://127.0.0.1/busy", "Busy", "")));

@@ -154,6 +154,7 @@ namespace DeliciousAPI
                         using(FileStream cachedStream = File.OpenRead(_POST_CACHE_PATH))
                         {
                             Posts = (PostCollection)Deserialize(typeof(PostCollection), cachedStream);                            
+                            Posts.Posts.RemoveAll(post => DateTime.Parse(post.Time).ToUniversalTime() <= newerThanDate.ToUniversalTime());
                             return true;
                         }
                     }
@@ -185,11 +186,16 @@ namespace DeliciousAPI
                         {
                         }
                     }
+                    Posts.Posts.RemoveAll(post => DateTime.Parse(post.Time).ToUniversalTime() <= newerThanDate.ToUniversalTime());
                 }
                 catch (WebException ex)
                 {
                     if (ex.Response != null)
-                        ValidateHttpResponse(((HttpWebResponse)ex.Response).StatusCode);
+                    {
+                        using (ex.Response)
+                            ValidateHttpResponse(((HttpWebResponse)ex.Response).StatusCode);
+                        return false;
+                    }
                 }
 
                 return true;
@@ -224,7 +230,8 @@ namespace DeliciousAPI
                 catch (WebException ex)
                 {
                     if (ex.Response != null)
-                        ValidateHttpResponse(((HttpWebResponse)ex.Response).StatusCode);
+                        using (ex.Response)
+                            ValidateHttpResponse(((HttpWebResponse)ex.Response).StatusCode);
                 }
             }
 
@@ -242,17 +249,17 @@ namespace DeliciousAPI
                 return false;
 
             StringBuilder queryString = new StringBuilder();
-            queryString.Append("url=" + post.Href);
-            queryString.Append("&description=" + post.Description);
+            queryString.Append("url=" + Uri.EscapeDataString(post.Href ?? String.Empty));
+            queryString.Append("&description=" + Uri.EscapeDataString(post.Description ?? String.Empty));
 
             if (post.Extended != null && post.Extended.Length > 0)
-                queryString.Append("&extended=" + post.Extended);
+                queryString.Append("&extended=" + Uri.EscapeDataString(post.Extended));
 
             if (post.Tag != null && post.Tag.Length > 0)
-                queryString.Append("&tags=" + post.Tag);
+                queryString.Append("&tags=" + Uri.EscapeDataString(post.Tag));
 
             if (post.Time != null && post.Time.Length > 0)
-                queryString.Append("&dt=" + post.Time);
+                queryString.Append("&dt=" + Uri.EscapeDataString(post.Time));
 
             queryString.Append("&replace=no");
 
@@ -271,7 +278,8 @@ namespace DeliciousAPI
             catch (WebException ex)
             {
                 if (ex.Response != null)
-                    ValidateHttpResponse(((HttpWebResponse)ex.Response).StatusCode);
+                    using (ex.Response)
+                        ValidateHttpResponse(((HttpWebResponse)ex.Response).StatusCode);
             }
 
             return false;
