@@ -135,7 +135,8 @@ namespace Cynerel
                     FeedUtility.EmailFeed(subscription.Title, subscription.Description, subscription.Url);
                     return;
                 case "donate":
-                    new PayPalDonationForm().ShowDialog();
+                    using (PayPalDonationForm donationForm = new PayPalDonationForm())
+                        donationForm.ShowDialog();
                     return;
                 default:
                     throw new ArgumentException("unknown command");
