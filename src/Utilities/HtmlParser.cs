@@ -18,15 +18,9 @@ public class HtmlParser
 			TAGLIST = ";!--;!DOCTYPE;A;ACRONYM;ADDRESS;APPLET;AREA;B;BASE;BASEFONT;BGSOUND;BIG;BLOCKQUOTE;BODY;BR;BUTTON;CAPTION;CENTER;CITE;CODE;COL;COLGROUP;COMMENT;DD;DEL;DFN;DIR;DIV;DL;DT;EM;EMBED;FIELDSET;FONT;FORM;FRAME;FRAMESET;HEAD;H1;H2;H3;H4;H5;H6;HR;HTML;I;IFRAME;IMG;INPUT;INS;ISINDEX;KBD;LABEL;LAYER;LAGEND;LI;LINK;LISTING;MAP;MARQUEE;MENU;META;NOBR;NOFRAMES;NOSCRIPT;OBJECT;OL;OPTION;P;PARAM;PLAINTEXT;PRE;Q;S;SAMP;SCRIPT;SELECT;SMALL;SPAN;STRIKE;STRONG;STYLE;SUB;SUP;TABLE;TBODY;TD;TEXTAREA;TFOOT;TH;THEAD;TITLE;TR;TT;U;UL;VAR;WBR;XMP;";
 			if (keepTags != null)
 			{
-                int c = 0;
+                for (int i = 0; i < keepTags.Length; i++)
                 {
-                    short a;
-                    short b = checked((short)(keepTags.GetLength(0)-1));
-                    a = (short)c;
-                    for (; a <= b; a = checked((short)unchecked(a + (short)1)))
-                    {
-                        TAGLIST = TAGLIST.Replace(";" + keepTags[a] + ";", ";");
-                    }
+                    TAGLIST = TAGLIST.Replace(";" + keepTags[i] + ";", ";");
                 }
 			}
 		}
@@ -107,8 +101,7 @@ public class HtmlParser
 				intPosTagStart = Strings.InStr(strText, "<", CompareMethod.Binary);
 			}
 			strResult += strText;
-            string functionReturnValue = strResult;
-            return functionReturnValue;
+            return strResult;
 		}
 	}
 }

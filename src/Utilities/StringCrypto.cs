@@ -93,7 +93,6 @@ namespace Utilities
                 {
                     ICryptoTransform desEncrypt;
                     int byteCount;
-                    string returnValue = string.Empty;
 
                     desEncrypt = clientDESCryptoServiceProvider.CreateDecryptor();
                     cs = new CryptoStream(ms, desEncrypt, CryptoStreamMode.Write);
@@ -102,10 +101,9 @@ namespace Utilities
                     ms.Position = 0;
 
                     byteCount = (int)ms.Length;
-                    Buffer = new Byte[byteCount - 1 + 1];
+                    Buffer = new Byte[byteCount];
                     ms.Read(Buffer, 0, byteCount);
-                    returnValue = Encoding.UTF8.GetString(Buffer, 0, byteCount);
-                    functionReturnValue = returnValue;
+                    functionReturnValue = Encoding.UTF8.GetString(Buffer, 0, byteCount);
 
                 }
                 finally

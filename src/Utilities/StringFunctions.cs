@@ -9,7 +9,6 @@ namespace Utilities
 	{
         public static string RemoveControlChars( string aString )
         {
-            string functionReturnValue = null;
             System.Text.StringBuilder outString = new System.Text.StringBuilder();
             char c;
             char[] charArray;
@@ -19,8 +18,7 @@ namespace Utilities
             {
                 charArray = aString.ToCharArray();
 
-                int loopTo = charArray.Length - 1;
-                for (i = 0; i <= loopTo; i++)
+                for (i = 0; i < charArray.Length; i++)
                 {
                     c = charArray[i];
                     
@@ -32,11 +30,10 @@ namespace Utilities
             }
             catch ( Exception ex )
             {
-                functionReturnValue = aString;
-                return functionReturnValue;
+                return aString;
             }
 
-            return new string(Conversions.ToCharArrayRankOne( outString.ToString()));
+            return outString.ToString();
         }
 	}
 }

@@ -15,14 +15,6 @@ namespace Microsoft.VisualBasic.CompilerServices
         }
     }
 
-    public static class Conversions
-    {
-        public static char[] ToCharArrayRankOne(string Value)
-        {
-            return (Value ?? "").ToCharArray();
-        }
-    }
-
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public sealed class DesignerGeneratedAttribute : Attribute
     {

@@ -46,18 +46,17 @@ namespace Utilities
 		/// </summary>
 		/// <param name="strItemName">Item name within form.</param>
 		/// <param name="strProductID">Product Identifier within form.</param>
-		/// <param name="strQuantity">Quantity being purchased within form.</param>
+		/// <param name="nQuantity">Quantity being purchased within form.</param>
 		/// <param name="Amount">Dollar amount being requested for purchased item.</param>
 		/// <param name="Shipping">Dollar amount being requested for shipping.</param>
 		/// <returns>An integer representing the item count within the cart.</returns>
-		public int AddItem(string strItemName, string strProductID, int strQuantity, double Amount, double Shipping)
+		public int AddItem(string strItemName, string strProductID, int nQuantity, double Amount, double Shipping)
 		{
-            Int32 functionReturnValue = 0;
             string strAmount = Strings.Format(Amount, "0.00");
 
             string strShipping = Strings.Format(Shipping, "0.00");
 
-            oPayPalForm.Append("<input type='hidden' name='quantity_" + nItemCount + "' value='" + strQuantity + "'>");
+            oPayPalForm.Append("<input type='hidden' name='quantity_" + nItemCount + "' value='" + nQuantity + "'>");
             oPayPalForm.Append("<input type='hidden' name='item_name_" + nItemCount + "' value='" + strItemName + "'>");
             oPayPalForm.Append("<input type='hidden' name='item_number_" + nItemCount + "' value='" + strProductID + "'>");
             oPayPalForm.Append("<input type='hidden' name='amount_" + nItemCount + "' value='" + strAmount + "'>");
@@ -65,8 +64,7 @@ namespace Utilities
 
 			nItemCount = checked(nItemCount + 1);
 
-			functionReturnValue = checked(nItemCount - 1);
-            return functionReturnValue;
+			return checked(nItemCount - 1);
 		}
 
 		/// <summary>

@@ -91,7 +91,7 @@ public class PayPalDonationForm : System.Windows.Forms.Form
 
     private void sendButton_Click(object sender, EventArgs e)
     {
-        myPayPal.AddItem("Cynerel Donation", "CynerelDonation", Convert.ToInt32("1"), 0.99, 0.00);
+        myPayPal.AddItem("Cynerel Donation", "CynerelDonation", 1, 0.99, 0.00);
         myPayPal.SetBuyerInfo("buyer@mail.example", "Jane", "Sample", "1 Sample Street", "", "Springfield", "MA", "00000", "5550100000");
         MessageBox.Show(myPayPal.CreateAndSubmitForm("en"));
     }
