@@ -43,7 +43,7 @@ namespace Qualalia.FeedManager
 
     private SubscriptionsSection newSubscriptionsSection;
 
-    private SubscriptionSettingsCollection synchedSubsriptions;
+    private SubscriptionSettingsCollection synchedSubscriptions;
 
     private string responseUrl;
 
@@ -134,7 +134,7 @@ namespace Qualalia.FeedManager
     {
       if (Subscriptions != null)
       {
-        SubscriptionSettingsCollection subscribersToSync = new SubscriptionSettingsCollection();
+        SubscriptionSettingsCollection subscriptionsToSync = new SubscriptionSettingsCollection();
 
         foreach (SubscriptionSettings subscription in Subscriptions)
         {
@@ -143,14 +143,14 @@ namespace Qualalia.FeedManager
           {
             if (syncTime.Add(new TimeSpan(0, subscription.SyncSettings.SyncRefresh, 0)).CompareTo(DateTime.Now) < 1)
             {
-              subscribersToSync.Add(subscription);
+              subscriptionsToSync.Add(subscription);
             }
           }
         }
 
-        if (subscribersToSync.Count > 0)
+        if (subscriptionsToSync.Count > 0)
         {
-          Synchronize(subscribersToSync);
+          Synchronize(subscriptionsToSync);
         }
       }
     }
@@ -231,7 +231,7 @@ namespace Qualalia.FeedManager
 
         if ((psection == null) || (psection.GetType() != typeof(SubscriptionsSection)))
         {
-          InitFeedSection();
+          InitSubscriptionSection();
           return SubscriptionSection.Subscriptions;
         }
         else
@@ -250,7 +250,7 @@ namespace Qualalia.FeedManager
 
         if ((subSection == null) || (subSection.GetType() != typeof(SubscriptionsSection)))
         {
-          InitFeedSection();
+          InitSubscriptionSection();
           return SubscriptionSection;
         }
         return (SubscriptionsSection)subSection;
@@ -268,10 +268,10 @@ namespace Qualalia.FeedManager
       Synchronize(subscriptions);
     }
 
-    private void InitFeedSection()
+    private void InitSubscriptionSection()
     {
-      SubscriptionsSection filterSection = new SubscriptionsSection();
-      config.Sections.Add(subscriptionSectionName, filterSection);
+      SubscriptionsSection subscriptionsSection = new SubscriptionsSection();
+      config.Sections.Add(subscriptionSectionName, subscriptionsSection);
     }
 
     public void Synchronize(SubscriptionSettingsCollection subscriptions)
@@ -285,7 +285,7 @@ namespace Qualalia.FeedManager
           CreateSynchronizationWorker();
 
         isCompleteSync = false;
-        synchedSubsriptions = new SubscriptionSettingsCollection();
+        synchedSubscriptions = new SubscriptionSettingsCollection();
         synchronizationWorker.RunWorkerAsync(subscriptions);
       }
       else
@@ -306,7 +306,7 @@ namespace Qualalia.FeedManager
             var subscriptions = new SubscriptionSettingsCollection {subscription};
             isCompleteSync = false;
 
-            synchedSubsriptions = new SubscriptionSettingsCollection();
+            synchedSubscriptions = new SubscriptionSettingsCollection();
 
             synchronizationWorker.RunWorkerAsync(subscriptions);
           }
@@ -350,8 +350,8 @@ namespace Qualalia.FeedManager
         }
         else
         {
-          UpdateSubscriptionSection(synchedSubsriptions);
-          OnSynchronizationCompleteEvent(synchedSubsriptions);
+          UpdateSubscriptionSection(synchedSubscriptions);
+          OnSynchronizationCompleteEvent(synchedSubscriptions);
         }
       }
 
@@ -383,7 +383,7 @@ namespace Qualalia.FeedManager
           try
           {
             SynchronizeSubscription(subscriptions[i]);
-            synchronizationWorker.ReportProgress((int)((((double)i + 1) / (double)subscriptions.Count) * 100));
+            synchronizationWorker.ReportProgress((int)((((double)i + 1) / subscriptions.Count) * 100));
           }
           catch (Exception ex)
           {
@@ -391,7 +391,7 @@ namespace Qualalia.FeedManager
             {
               if (isCompleteSync)
                 newSubscriptionsSection.Subscriptions.Add(subscriptions[i]);
-              synchronizationWorker.ReportProgress((int)((((double)i + 1) / (double)subscriptions.Count) * 100));
+              synchronizationWorker.ReportProgress((int)((((double)i + 1) / subscriptions.Count) * 100));
             }
             else
             {
@@ -436,7 +436,7 @@ namespace Qualalia.FeedManager
           if (isCompleteSync)
             newSubscriptionsSection.Subscriptions.Add(subscription);
           else
-            synchedSubsriptions.Add(subscription);
+            synchedSubscriptions.Add(subscription);
 
           subscription.SyncSettings.LastSync = DateTime.Now;
 
@@ -733,28 +733,28 @@ namespace Qualalia.FeedManager
       {
         if (subscriptions != null)
         {
-          var newSectionc = new SubscriptionsSection();
+          var newSection = new SubscriptionsSection();
           var oldSection = (SubscriptionsSection) config.GetSection(subscriptionSectionName);
           if (oldSection != null)
           {
             for (int i = 0; i < oldSection.Subscriptions.Count; i++)
             {
-              newSectionc.Subscriptions.Add(oldSection.Subscriptions[i]);
+              newSection.Subscriptions.Add(oldSection.Subscriptions[i]);
             }
           }
 
           foreach (SubscriptionSettings setting in subscriptions)
           {
-            if (newSectionc.Subscriptions.IndexOf(setting) != -1)
-              newSectionc.Subscriptions.Remove(setting);
+            if (newSection.Subscriptions.IndexOf(setting) != -1)
+              newSection.Subscriptions.Remove(setting);
           }
 
           foreach (SubscriptionSettings setting in subscriptions)
           {
-            newSectionc.Subscriptions.Add(setting);
+            newSection.Subscriptions.Add(setting);
           }
 
-          UpdateSubscriptionSection(newSectionc);
+          UpdateSubscriptionSection(newSection);
         }
       }
       catch (ConfigurationErrorsException cex)
@@ -763,20 +763,20 @@ namespace Qualalia.FeedManager
       }
     }
 
-    private void UpdateSubscriptionSection(SubscriptionsSection suscriptionSection)
+    private void UpdateSubscriptionSection(SubscriptionsSection subscriptionsSection)
     {
-      if (suscriptionSection != null)
+      if (subscriptionsSection != null)
       {
         var currentSection = (SubscriptionsSection) config.GetSection(subscriptionSectionName);
 
         //Mono keeps a removed section's declaration, so a declared section is refilled in place
         if (currentSection == null)
-          config.Sections.Add(subscriptionSectionName, suscriptionSection);
+          config.Sections.Add(subscriptionSectionName, subscriptionsSection);
         else
         {
           while (currentSection.Subscriptions.Count > 0)
             currentSection.Subscriptions.Remove(currentSection.Subscriptions[0]);
-          foreach (SubscriptionSettings subscription in suscriptionSection.Subscriptions)
+          foreach (SubscriptionSettings subscription in subscriptionsSection.Subscriptions)
             currentSection.Subscriptions.Add(subscription);
         }
       }
