@@ -154,7 +154,7 @@ namespace DeliciousAPI
                         using(FileStream cachedStream = File.OpenRead(_POST_CACHE_PATH))
                         {
                             Posts = (PostCollection)Deserialize(typeof(PostCollection), cachedStream);                            
-                            Posts.Posts.RemoveAll(post => DateTime.Parse(post.Time).ToUniversalTime() <= newerThanDate.ToUniversalTime());
+                            RemovePostsNotNewerThan(Posts, newerThanDate);
                             return true;
                         }
                     }
@@ -186,7 +186,7 @@ namespace DeliciousAPI
                         {
                         }
                     }
-                    Posts.Posts.RemoveAll(post => DateTime.Parse(post.Time).ToUniversalTime() <= newerThanDate.ToUniversalTime());
+                    RemovePostsNotNewerThan(Posts, newerThanDate);
                 }
                 catch (WebException ex)
                 {
@@ -319,6 +319,11 @@ namespace DeliciousAPI
                 default:
                     throw new Exception(String.Format("Http Status code {0} returned from the server", statusCode.ToString()));
             }
+        }
+
+        private static void RemovePostsNotNewerThan(PostCollection posts, DateTime newerThanDate)
+        {
+            posts.Posts.RemoveAll(post => DateTime.Parse(post.Time).ToUniversalTime() <= newerThanDate.ToUniversalTime());
         }
 
         private object Deserialize(Type t, Stream stream)
